@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace Ganimede
+{
+    public partial class App : Application
+    {
+    }
+}
