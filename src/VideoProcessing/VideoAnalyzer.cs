@@ -79,7 +79,7 @@ namespace Ganimede.VideoProcessing
                             if (hr >= 0)
                             {
                                 long durationTicks = Marshal.ReadInt64(presentationAttribute, 8);
-                                duration = TimeSpan.FromTicks(durationTicks / 10);
+                                duration = TimeSpan.FromTicks(durationTicks);
                             }
 
                             // For example, 10 s at 25 fps gives 250 frames.

@@ -101,7 +101,7 @@ namespace Ganimede.VideoProcessing.MediaFoundation
                     if (_sourceReader.GetPresentationAttribute(-1, MFAttributesClsid.MF_PD_DURATION, presentationAttribute) >= 0)
                     {
                         long durationTicks = Marshal.ReadInt64(presentationAttribute, 8);
-                        _duration = TimeSpan.FromTicks(durationTicks / 10);
+                        _duration = TimeSpan.FromTicks(durationTicks);
                     }
                     else
                     {
@@ -132,13 +132,13 @@ namespace Ganimede.VideoProcessing.MediaFoundation
 
             // The position is passed as a PROPVARIANT: type tag 20 (VT_I8) at offset 0 and the
             // 64-bit value at offset 8. Guid.Empty selects the default time format.
-            long positionNs = position.Ticks * 10;
+            long positionTicks = position.Ticks;
 
             IntPtr pPropVariant = Marshal.AllocHGlobal(16);
             try
             {
                 Marshal.WriteInt16(pPropVariant, 0, 20);
-                Marshal.WriteInt64(pPropVariant, 8, positionNs);
+                Marshal.WriteInt64(pPropVariant, 8, positionTicks);
 
                 Marshal.ThrowExceptionForHR(_sourceReader.SetCurrentPosition(Guid.Empty, pPropVariant));
             }
