@@ -491,6 +491,20 @@ namespace Ganimede
             }
         }
 
+        private void OpenSettingsWindowButton_Click(object sender, RoutedEventArgs e)
+        {
+            var dialog = new SettingsWindow { Owner = this };
+
+            // The dialog has already saved its settings, the output folder among them.
+            if (dialog.ShowDialog() == true)
+            {
+                outputFolder = Properties.Settings.Default.LastOutputFolder;
+                GlobalOutputFolderTextBox.Text = outputFolder;
+                StatusText.Text = "Cartella output aggiornata";
+                LoadSettingsControls();
+            }
+        }
+
         private void SaveSettings_Click(object sender, RoutedEventArgs e)
         {
             try

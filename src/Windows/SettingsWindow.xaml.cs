@@ -1,5 +1,7 @@
 using System;
 using System.Windows;
+using Ganimede.Helpers;
+using Ganimede.Models;
 using Ganimede.Properties;
 
 namespace Ganimede.Windows
@@ -84,6 +86,31 @@ namespace Ganimede.Windows
                     GetDefaultModeRadio("DefaultModeFullRadio")!.IsChecked = true;
                     break;
             }
+
+            // Schema nomi file: one item per pattern, tagged with the member name that is saved.
+            foreach (var pattern in Enum.GetValues<NamingPattern>())
+            {
+                var item = new System.Windows.Controls.ComboBoxItem
+                {
+                    Content = NamingHelper.GetPatternDescription(pattern),
+                    Tag = pattern.ToString()
+                };
+                NamingPatternComboBox.Items.Add(item);
+                if (pattern.ToString() == Settings.Default.DefaultNamingPattern)
+                    NamingPatternComboBox.SelectedItem = item;
+            }
+            CustomPrefixTextBox.Text = Settings.Default.DefaultCustomPrefix;
+        }
+
+        private void UpdateNamingPreview()
+        {
+            if (NamingPatternComboBox.SelectedItem is System.Windows.Controls.ComboBoxItem item &&
+                Enum.TryParse<NamingPattern>(item.Tag?.ToString(), out var pattern))
+            {
+                // A blank prefix is previewed as "custom", as in JobConfigWindow.
+                var prefix = string.IsNullOrWhiteSpace(CustomPrefixTextBox.Text) ? "custom" : CustomPrefixTextBox.Text;
+                NamingPreviewText.Text = NamingHelper.GetPatternExample(pattern, customPrefix: prefix);
+            }
         }
 
         /// <summary>
@@ -126,10 +153,12 @@ namespace Ganimede.Windows
 
         private void NamingPatternComboBox_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
+            UpdateNamingPreview();
         }
 
         private void CustomPrefixTextBox_TextChanged(object sender, System.Windows.Controls.TextChangedEventArgs e)
         {
+            UpdateNamingPreview();
         }
 
         private void SaveButton_Click(object sender, RoutedEventArgs e)
@@ -150,6 +179,10 @@ namespace Ganimede.Windows
 
                 Settings.Default.DefaultExtractionMode = GetSelectedDefaultExtractionMode();
                 Settings.Default.SingleFrameUseSubfolder = GetSingleFrameUseSubfolder();
+
+                var namingItem = NamingPatternComboBox.SelectedItem as System.Windows.Controls.ComboBoxItem;
+                Settings.Default.DefaultNamingPattern = namingItem?.Tag?.ToString() ?? "VideoNameProgressive";
+                Settings.Default.DefaultCustomPrefix = CustomPrefixTextBox.Text;
 
                 // DialogResult is set only after Save succeeds, so on an exception the window
                 // stays open. Values already assigned to Settings.Default stay changed in memory.
