@@ -309,8 +309,8 @@ public class VideoProcessingService
                     frameHeight,
                     (current, total) =>
                     {
-                        if (cancellationToken.IsCancellationRequested)
-                            return;
+                        // Throwing here ends the extraction after the frame just written.
+                        cancellationToken.ThrowIfCancellationRequested();
 
                         // Progress is a percentage; current 50 of total 200 gives 25.0.
                         job.Progress = (double)current / total * 100;
@@ -330,8 +330,7 @@ public class VideoProcessingService
                 );
             }, cancellationToken);
 
-            // Cancellation inside the progress callback only stops updates, so the extractor may
-            // still finish before the job is marked Cancelled.
+            // A stop that comes after the last frame's progress still marks the job Cancelled.
             if (!cancellationToken.IsCancellationRequested)
             {
                 job.Status = JobStatus.Completed;

@@ -111,7 +111,7 @@ namespace Ganimede.VideoProcessing
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception ex) when (ex is not OperationCanceledException)
             {
                 throw new InvalidOperationException($"Failed to extract frames: {ex.Message}", ex);
             }
