@@ -32,9 +32,9 @@ namespace Ganimede.VideoProcessing.MediaFoundation
 
             Marshal.ThrowExceptionForHR(MFExtern.MFStartup(0x00020070, 0));
 
+            IMFAttributes? attributes = null;
             try
             {
-                IMFAttributes? attributes = null;
                 // Video processing must be enabled for the reader to convert decoded frames to
                 // RGB32.
                 Marshal.ThrowExceptionForHR(MFExternExtended.MFCreateAttributes(out attributes, 2));
@@ -118,6 +118,8 @@ namespace Ganimede.VideoProcessing.MediaFoundation
             }
             catch
             {
+                if (attributes != null)
+                    Marshal.ReleaseComObject(attributes);
                 // Disposing on failure releases the reader and balances the MFStartup above, then
                 // the original exception is rethrown.
                 Dispose();
