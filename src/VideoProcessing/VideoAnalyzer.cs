@@ -25,7 +25,7 @@ namespace Ganimede.VideoProcessing
 
             // Every successful MFStartup here is paired with the MFShutdown in the outer finally,
             // even when a later step throws.
-            Marshal.ThrowExceptionForHR(MFExtern.MFStartup(0x00020070, 0));
+            Marshal.ThrowExceptionForHR(MFExtern.MFStartup(MFExtern.MF_VERSION, 0));
             try
             {
                 IntPtr pSourceReader = IntPtr.Zero;
@@ -36,11 +36,8 @@ namespace Ganimede.VideoProcessing
                     Marshal.ThrowExceptionForHR(MFExtern.MFCreateSourceReaderFromURL(videoPath, IntPtr.Zero, out pSourceReader));
                     sourceReader = (IMFSourceReader)Marshal.GetObjectForIUnknown(pSourceReader);
 
-                    // This special index means "the first video stream", not a real stream number.
-                    const int MF_SOURCE_READER_FIRST_VIDEO_STREAM = unchecked((int)0xFFFFFFFC);
-
                     IntPtr pMediaType = IntPtr.Zero;
-                    Marshal.ThrowExceptionForHR(sourceReader.GetNativeMediaType(MF_SOURCE_READER_FIRST_VIDEO_STREAM, 0, out pMediaType));
+                    Marshal.ThrowExceptionForHR(sourceReader.GetNativeMediaType(MFSourceReaderIndex.FirstVideoStream, 0, out pMediaType));
                     IMFMediaType? mediaType = null;
 
                     try
@@ -72,9 +69,9 @@ namespace Ganimede.VideoProcessing
                         IntPtr presentationAttribute = Marshal.AllocHGlobal(16);
                         try
                         {
-                            // -1 addresses the media source as a whole. If the call fails,
+                            // MediaSource addresses the source as a whole. If the call fails,
                             // duration stays zero instead of throwing.
-                            int hr = sourceReader.GetPresentationAttribute(-1, MFAttributesClsid.MF_PD_DURATION, presentationAttribute);
+                            int hr = sourceReader.GetPresentationAttribute(MFSourceReaderIndex.MediaSource, MFAttributesClsid.MF_PD_DURATION, presentationAttribute);
                             TimeSpan duration = TimeSpan.Zero;
                             if (hr >= 0)
                             {

@@ -30,7 +30,7 @@ namespace Ganimede.VideoProcessing.MediaFoundation
             if (!File.Exists(videoPath))
                 throw new FileNotFoundException($"Video file not found: {videoPath}");
 
-            Marshal.ThrowExceptionForHR(MFExtern.MFStartup(0x00020070, 0));
+            Marshal.ThrowExceptionForHR(MFExtern.MFStartup(MFExtern.MF_VERSION, 0));
 
             IMFAttributes? attributes = null;
             try
@@ -43,8 +43,7 @@ namespace Ganimede.VideoProcessing.MediaFoundation
 
                 Marshal.ThrowExceptionForHR(MFExternExtended.MFCreateSourceReaderFromURL(videoPath, attributes, out _sourceReader));
 
-                const int MF_SOURCE_READER_FIRST_VIDEO_STREAM = unchecked((int)0xFFFFFFFC);
-                _videoStreamIndex = MF_SOURCE_READER_FIRST_VIDEO_STREAM;
+                _videoStreamIndex = MFSourceReaderIndex.FirstVideoStream;
 
                 IMFMediaType? mediaType = null;
                 Marshal.ThrowExceptionForHR(MFExternExtended.MFCreateMediaType(out mediaType));
@@ -96,9 +95,9 @@ namespace Ganimede.VideoProcessing.MediaFoundation
                 IntPtr presentationAttribute = Marshal.AllocHGlobal(16);
                 try
                 {
-                    // -1 addresses the media source as a whole. The value is read at offset 8 of
+                    // MediaSource addresses the source as a whole. The value is read at offset 8 of
                     // the 16-byte PROPVARIANT, and a failed call leaves Duration at zero.
-                    if (_sourceReader.GetPresentationAttribute(-1, MFAttributesClsid.MF_PD_DURATION, presentationAttribute) >= 0)
+                    if (_sourceReader.GetPresentationAttribute(MFSourceReaderIndex.MediaSource, MFAttributesClsid.MF_PD_DURATION, presentationAttribute) >= 0)
                     {
                         long durationTicks = Marshal.ReadInt64(presentationAttribute, 8);
                         _duration = TimeSpan.FromTicks(durationTicks);
