@@ -63,19 +63,19 @@ namespace Ganimede.VideoProcessing.MediaFoundation
 
                 // The type is read after SetCurrentMediaType, so width, height and rate describe
                 // the converted output.
-                IMFMediaType? nativeMediaType = null;
-                Marshal.ThrowExceptionForHR(_sourceReader.GetCurrentMediaType(_videoStreamIndex, out nativeMediaType));
+                IMFMediaType? currentMediaType = null;
+                Marshal.ThrowExceptionForHR(_sourceReader.GetCurrentMediaType(_videoStreamIndex, out currentMediaType));
                 try
                 {
                     long frameSize;
-                    Marshal.ThrowExceptionForHR(nativeMediaType.GetUINT64(MFAttributesClsid.MF_MT_FRAME_SIZE, out frameSize));
+                    Marshal.ThrowExceptionForHR(currentMediaType.GetUINT64(MFAttributesClsid.MF_MT_FRAME_SIZE, out frameSize));
                     _width = (int)(frameSize >> 32);
                     _height = (int)(frameSize & 0xFFFFFFFF);
 
                     long frameRateValue;
                     // A missing frame rate is not an error here. The rate defaults to 30, as it
                     // does for a zero denominator.
-                    if (nativeMediaType.GetUINT64(MFAttributesClsid.MF_MT_FRAME_RATE, out frameRateValue) >= 0)
+                    if (currentMediaType.GetUINT64(MFAttributesClsid.MF_MT_FRAME_RATE, out frameRateValue) >= 0)
                     {
                         int frameRateNum = (int)(frameRateValue >> 32);
                         int frameRateDenom = (int)(frameRateValue & 0xFFFFFFFF);
@@ -88,8 +88,8 @@ namespace Ganimede.VideoProcessing.MediaFoundation
                 }
                 finally
                 {
-                    if (nativeMediaType != null)
-                        Marshal.ReleaseComObject(nativeMediaType);
+                    if (currentMediaType != null)
+                        Marshal.ReleaseComObject(currentMediaType);
                 }
 
                 IntPtr presentationAttribute = Marshal.AllocHGlobal(16);
