@@ -11,7 +11,6 @@ public static class NamingHelper
     public static string GenerateFileName(NamingPattern pattern, VideoJob job, int frameIndex, TimeSpan frameTime, string customPrefix = "")
     {
         var videoName = Path.GetFileNameWithoutExtension(job.VideoPath);
-        string prefix = customPrefix;
         // Names are one-based, so frame index 0 becomes 000001.
         int frameNumber = frameIndex + 1; // Frame numbering starts from 1
         
@@ -21,7 +20,7 @@ public static class NamingHelper
             NamingPattern.VideoNameProgressive => $"{videoName}_{frameNumber:D6}.png",
             NamingPattern.FrameProgressive => $"frame_{frameNumber:D6}.png",
             NamingPattern.VideoNameTimestamp => $"{videoName}_{(int)frameTime.TotalMilliseconds:D6}ms.png",
-            NamingPattern.CustomProgressive => $"{(string.IsNullOrEmpty(prefix) ? "custom" : prefix)}_{frameNumber:D6}.png",
+            NamingPattern.CustomProgressive => $"{(string.IsNullOrEmpty(customPrefix) ? "custom" : customPrefix)}_{frameNumber:D6}.png",
             NamingPattern.TimestampOnly => $"{frameTime.Hours:D2}h{frameTime.Minutes:D2}m{frameTime.Seconds:D2}s{frameTime.Milliseconds:D3}ms.png",
             NamingPattern.VideoNameFrameProgressive => $"{videoName}_frame_{frameNumber:D6}.png",
             _ => $"frame_{frameNumber:D6}.png"

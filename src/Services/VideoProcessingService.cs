@@ -428,18 +428,10 @@ public class VideoProcessingService
 
     private async Task ExtractFrameAsync(VideoJob job, TimeSpan frameTime, (int width, int height) frameSize, string framePath, CancellationToken cancellationToken)
     {
-        try
+        await Task.Run(() =>
         {
-            await Task.Run(() =>
-            {
-                // Estrai solo il frame specificato
-                FrameExtractor.ExtractFrame(job.VideoPath, frameTime, framePath, frameSize.width, frameSize.height);
-            }, cancellationToken);
-
-        }
-        catch (Exception)
-        {
-            throw;
-        }
+            // Estrai solo il frame specificato
+            FrameExtractor.ExtractFrame(job.VideoPath, frameTime, framePath, frameSize.width, frameSize.height);
+        }, cancellationToken);
     }
 }

@@ -156,8 +156,7 @@ namespace Ganimede.Windows
                     // one sample only. If there are no jobs, "Video1" is used.
                     var sampleVideoName = _selectedJobs.FirstOrDefault()?.VideoName ?? "Video1";
                     var prefix = string.IsNullOrWhiteSpace(CustomNamingPrefixTextBox.Text) ? "custom" : CustomNamingPrefixTextBox.Text;
-                    var example = NamingHelper.GetPatternExample(pattern, sampleVideoName, prefix);
-                    JobNamingPreviewText.Text = example;
+                    JobNamingPreviewText.Text = NamingHelper.GetPatternExample(pattern, sampleVideoName, prefix);
                 }
                 else
                 {

@@ -133,13 +133,11 @@ namespace Ganimede.VideoProcessing.MediaFoundation
 
             // The position is passed as a PROPVARIANT: type tag 20 (VT_I8) at offset 0 and the
             // 64-bit value at offset 8. Guid.Empty selects the default time format.
-            long positionTicks = position.Ticks;
-
             IntPtr pPropVariant = Marshal.AllocHGlobal(16);
             try
             {
                 Marshal.WriteInt16(pPropVariant, 0, 20);
-                Marshal.WriteInt64(pPropVariant, 8, positionTicks);
+                Marshal.WriteInt64(pPropVariant, 8, position.Ticks);
 
                 Marshal.ThrowExceptionForHR(_sourceReader.SetCurrentPosition(Guid.Empty, pPropVariant));
             }
