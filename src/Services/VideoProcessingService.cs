@@ -212,7 +212,7 @@ public class VideoProcessingService
             // Auto is resolved here from the suggestion; Full and SingleFrame are used as set.
             var effectiveMode = job.ExtractionMode == ExtractionMode.Auto ? (job.SuggestedExtractionMode ?? ExtractionMode.Full) : job.ExtractionMode;
 
-            // Safety extra: se la modalità effettiva è SingleFrame e non deve usare sottocartella,
+            // Se la modalità effettiva è SingleFrame e non deve usare sottocartella,
             // assicurati che la cartella corrente NON sia quella del video (pulizia del path se necessario)
             if (effectiveMode == ExtractionMode.SingleFrame)
             {
